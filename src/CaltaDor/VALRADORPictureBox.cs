@@ -1,0 +1,619 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+
+
+using System.Drawing.Printing;
+using CaltaDor;
+
+namespace CaltaDor
+{
+    /// <summary>
+    /// Draws the loaded image with colour adjustments, zoom, crop, blur and caption lines. Screen
+    /// selections are mapped back to bitmap pixels.
+    /// </summary>
+    public class VALRADORPictureBox : UserControl
+    {
+        private Bitmap mOriginalBitmap;
+        private Bitmap mSourceBitmap;
+        private float mBrightness;
+        private float mContrast;
+        private float mSaturation;
+        private Rectangle mZoomRect;
+        private Rectangle mPicRect;
+        private float mZoomLevel;
+        private float miZoomY;
+        private float miZoomX;
+        private string mXmlDisplayString;
+        private string mDisplayString;
+        private int mFontSize;
+        private int mXmlFontSize;
+        private int localFont;
+        private int localXmlFont;
+        private bool mbIsCropped;
+        private bool mbBlurFaces;
+        private bool mbAddXml;
+        private FaceDetector mFaceDetector;
+        private System.ComponentModel.Container components;
+        private bool mbDataLoaded;
+        
+
+        #region Public Methods
+        public VALRADORPictureBox()
+        {
+            try
+            {
+                mFaceDetector = new FaceDetector();
+                InitializeComponent();
+                mbAddXml = false;
+                mBrightness = 0.0f;
+                mContrast = 1.0f;
+                mSaturation = 1.0f;
+                mZoomLevel = 1.0f;
+                miZoomX = 0.0f;
+                miZoomY = 0.0f;
+                mDisplayString = "";
+                mXmlDisplayString = "";
+                mbIsCropped = false;
+                mFontSize = 20;
+                mXmlFontSize = 20;
+                
+            }
+            catch
+            {
+                base.Dispose(true);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// The saved file includes the caption lines, colour changes and blur, but not the zoom.
+        /// </summary>
+        public bool SaveBitmap(string filename, ImageFormat format)
+        {
+            Bitmap bmp = GetAdjustedBitmapWithText();
+            bmp.Save(filename, format);
+            return true;
+        }
+
+        public bool isBitmapLoaded()
+        {
+            return (mOriginalBitmap != null);
+        }
+
+        /// <summary>
+        /// Scales the image up so that each side is at least 300, then down to fit the page
+        /// margins, keeping the aspect ratio. It is centred horizontally and placed at the top
+        /// margin.
+        /// </summary>
+        public void PrintBitmap(Object sender, PrintPageEventArgs e)
+        {
+            double fdWidth;
+            double fdHeight;
+            Bitmap adjustedBitmap = GetAdjustedBitmapWithText();
+            fdWidth = adjustedBitmap.Width;
+            fdHeight = adjustedBitmap.Height;
+            double dScale;
+            if (fdWidth < 300.0)
+            {
+                dScale = 300.0 / adjustedBitmap.Width;
+                fdWidth = dScale * fdWidth;
+                fdHeight = dScale * fdHeight;
+            }
+            if (fdHeight < 300.0)
+            {
+                dScale = 300.0 / adjustedBitmap.Height;
+                fdWidth = dScale * fdWidth;
+                fdHeight = dScale * fdHeight;
+            }
+            if (fdWidth > e.MarginBounds.Width)
+            {
+                dScale = e.MarginBounds.Width / fdWidth;
+                fdWidth = dScale * fdWidth;
+                fdHeight = dScale * fdHeight;
+            }
+            if (fdHeight > e.MarginBounds.Height)
+            {
+                dScale = e.MarginBounds.Height / fdHeight;
+                fdWidth = dScale * fdWidth;
+                fdHeight = dScale * fdHeight;
+            }
+            int nWidth = (int)((e.MarginBounds.Right + e.MarginBounds.Left) / 2 - fdWidth*.5);
+            int nHeight = e.MarginBounds.Top;
+            e.Graphics.DrawImage(adjustedBitmap, nWidth, nHeight, (int)fdWidth, (int)fdHeight);
+        }
+
+        public bool ChangeBrightness(float NewBrightness)
+        {
+            mBrightness = NewBrightness;
+            return true;
+        }
+
+        public bool ChangeContrast(float NewContrast)
+        {
+            mContrast = NewContrast;
+            return true;
+        }
+
+        public bool ChangeSaturation(float NewSaturation)
+        {
+            mSaturation = NewSaturation;
+            return true;
+        }
+
+        /// <summary>
+        /// Moves the zoom origin by half the size change so the view stays centred. Example: a
+        /// 1000-wide image going from zoom 1 to 2 gives a view width of 1000 then 500, so the
+        /// origin shifts 250 right.
+        /// </summary>
+        public bool ChangeZoom(float NewZoomLevel)
+        {
+            Rectangle oldZoomedRect = GetZoomRect(mOriginalBitmap);
+            mZoomLevel = NewZoomLevel;
+            Rectangle newZoomedRect = GetZoomRect(mOriginalBitmap);
+            ChangeZoomPoint((float)((oldZoomedRect.Width - newZoomedRect.Width) * .5),
+                            (float)((oldZoomedRect.Height - newZoomedRect.Height) * .5));
+            return true;
+        }
+
+        /// <summary>
+        /// The arguments are scaled by the ratio of view size to image size, then clamped so the
+        /// view stays inside the bitmap.
+        /// </summary>
+        public bool ChangeZoomPoint(float NewZoomX, float NewZoomY)
+        {
+            miZoomX += (float)mZoomRect.Width / (float)mOriginalBitmap.Width * NewZoomX;
+            miZoomY += (float)mZoomRect.Height / (float)mOriginalBitmap.Height * NewZoomY;
+            if (miZoomX < 0.0f)
+            {
+                miZoomX = 0.0f;
+            }
+            if (miZoomY < 0.0f)
+            {
+                miZoomY = 0.0f;
+            }
+            if ((float)GetWidthOfZoomRect() + miZoomX > mOriginalBitmap.Width)
+                miZoomX = mOriginalBitmap.Width - GetWidthOfZoomRect();
+            if ((float)GetHeightOfZoomRect() + miZoomY > mOriginalBitmap.Height)
+                miZoomY = mOriginalBitmap.Height - GetHeightOfZoomRect();
+
+            return true;
+        }
+
+        /// <summary>
+        /// cropRect is in screen coordinates. It uses mPicRect from the last paint, so DrawImage
+        /// must have run first.
+        /// </summary>
+        public void Crop(Rectangle cropRect, Rectangle clientRect)
+        {
+            Rectangle mImgRect = ScreenRectToPicRect(cropRect, clientRect);
+            if (mImgRect.Width > 0 && mImgRect.Height > 0)
+            {
+                // Blur rectangles are adjusted before the bitmap is replaced, so both use the same
+                // coordinate frame.
+                mFaceDetector.AdjustForCrop(mPicRect, mImgRect);
+                Bitmap bOut = new Bitmap(mOriginalBitmap.Width, mOriginalBitmap.Height);
+                Graphics g = Graphics.FromImage(bOut);
+                // The source is drawn with caption lines, but bOut keeps the original height, so
+                // text rows that fall below it are cut off.
+                Bitmap bitmap = GetBitmapWithText(mOriginalBitmap);
+                g.DrawImage(bitmap, 0, 0);
+                Bitmap bitmapNew = bOut.Clone(mImgRect, bOut.PixelFormat);
+                Bitmap newSize = new Bitmap(mImgRect.Width, mImgRect.Height);
+                mOriginalBitmap = newSize;
+                Graphics g2 = Graphics.FromImage(newSize);
+                Rectangle rect = new Rectangle(0, 0, mImgRect.Width, mImgRect.Height);
+                g2.DrawImage(bitmapNew, rect);
+                mbIsCropped = true;
+            }
+
+        }
+
+        public void UndoCrop()
+        {
+            mFaceDetector.UndoCrop();
+            // Returns to mSourceBitmap, which this code never assigns, so this only works if it is
+            // set somewhere else.
+            mOriginalBitmap = mSourceBitmap;
+            mbIsCropped = false;
+        }
+
+        public void BlurFaces(bool bBlur)
+        {
+            mbBlurFaces = bBlur;
+            if (bBlur)
+            {
+                mOriginalBitmap = mFaceDetector.DetectFaces(mSourceBitmap);
+            }
+            else
+            {
+                mFaceDetector.ClearBlurred();
+            }
+        }
+
+        public void AddBlurRect(Rectangle blurRect, Rectangle winRect)
+        {
+            Rectangle bitmapBlurRect = ScreenRectToPicRect(blurRect, winRect);
+            // Selections no larger than the window are the only ones accepted. Empty rectangles,
+            // produced by trimming a selection outside the picture, are ignored.
+            if (bitmapBlurRect.Width > 0 && 
+                bitmapBlurRect.Height > 0 &&
+                bitmapBlurRect.Width < winRect.Width &&
+                bitmapBlurRect.Height < winRect.Height)
+            {
+                
+                mFaceDetector.AddBlurRect(bitmapBlurRect);
+                mbBlurFaces = true;
+            }
+        }
+
+        public bool IsCropped()
+        {
+            return mbIsCropped;
+        }
+
+        public bool isZoomed()
+        {
+            return (mZoomLevel != 1.0);
+        }
+
+        public bool IsBlurred()
+        {
+            return mFaceDetector.IsBlurred();
+        }
+
+        public bool isAddXml()
+        {
+            return mbAddXml;
+        }
+
+        public void doAddXml()
+        {
+            mbAddXml = true;
+        }
+
+        public void doNotAddXml()
+        {
+            mbAddXml = false;
+        }
+
+        public void AddText(string @string)
+        {
+            mDisplayString = @string;
+        }
+
+        public void RemoveText()
+        {
+            mDisplayString = "";
+        }
+
+        public string GetText()
+        {
+            return mDisplayString;
+        }
+
+        /// <summary>
+        /// One size is used for both the caption line and the xml line.
+        /// </summary>
+        public void ChangeFontSize(int NewFontSize)
+        {
+            mFontSize = NewFontSize;
+            mXmlFontSize = NewFontSize;
+        }
+
+        public int GetFontSize()
+        {
+            return mFontSize;
+        }
+
+        public int GetXmlFontSize()
+        {
+            return mXmlFontSize;
+        }
+
+        /// <summary>
+        /// Stores the fitted destination rectangle and the zoom source rectangle, which
+        /// ScreenRectToPicRect later reuses for mapping mouse selections.
+        /// </summary>
+        public void DrawImage(Rectangle drawRect, PaintEventArgs e)
+        {
+            if (mOriginalBitmap != null)
+            {
+                Bitmap adjustedBitmap = GetAdjustedBitmapWithText();
+                Rectangle picRect = GetDrawRect(adjustedBitmap, drawRect);
+                mPicRect = picRect;
+                Rectangle zoomedRect = GetZoomRect(adjustedBitmap);
+                mZoomRect = zoomedRect;
+                e.Graphics.DrawImage(
+                    adjustedBitmap,
+                    mPicRect,
+                    mZoomRect.X,
+                    mZoomRect.Y,
+                    mZoomRect.Width,
+                    mZoomRect.Height,
+                    GraphicsUnit.Pixel);
+            }
+        }
+
+        public bool IsVehicleDataLoaded()
+        {
+            return mbDataLoaded;
+        }
+    #endregion
+
+    #region Private Methods
+
+    protected override void Dispose(bool disposing)
+    {
+        try
+        {
+            if (disposing)
+            {
+                if (components != null)
+                    components.Dispose();
+                if (mOriginalBitmap != null)
+                    mOriginalBitmap.Dispose();
+            }
+        }
+        finally
+        {
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>
+    /// Luminance-weighted saturation matrix with red 0.3086, green 0.6094 and blue 0.0820, plus a
+    /// brightness offset on the translation row. Saturation 1 gives the identity matrix, and
+    /// saturation 0 gives greyscale. mContrast is not used here.
+    /// </summary>
+    ColorMatrix GetColorMatrix()
+    {
+        ColorMatrix colorMatrix = new ColorMatrix();
+
+        colorMatrix.Matrix00 = (float)((1.0 - mSaturation) * 0.3086 + mSaturation);
+        colorMatrix.Matrix01 = (float)((1.0 - mSaturation) * 0.3086);
+        colorMatrix.Matrix02 = (float)((1.0 - mSaturation) * 0.3086);
+        colorMatrix.Matrix03 = 0.0f;
+        colorMatrix.Matrix04 = 0.0f;
+        colorMatrix.Matrix10 = (float)((1.0 - mSaturation) * 0.6094);
+        colorMatrix.Matrix11 = (float)((1.0 - mSaturation) * 0.6094 + mSaturation);
+        colorMatrix.Matrix12 = (float)((1.0 - mSaturation) * 0.6094);
+        colorMatrix.Matrix13 = 0.0f;
+        colorMatrix.Matrix14 = 0.0f;
+        colorMatrix.Matrix20 = (float)((1.0 - mSaturation) * 0.0820);
+        colorMatrix.Matrix21 = (float)((1.0 - mSaturation) * 0.0820);
+        colorMatrix.Matrix22 = (float)((1.0 - mSaturation) * 0.0820 + mSaturation);
+        colorMatrix.Matrix23 = 0.0f;
+        colorMatrix.Matrix24 = 0.0f;
+        colorMatrix.Matrix30 = 0.0f;
+        colorMatrix.Matrix31 = 0.0f;
+        colorMatrix.Matrix32 = 0.0f;
+        colorMatrix.Matrix33 = 1.0f;
+        colorMatrix.Matrix34 = 0.0f;
+        colorMatrix.Matrix40 = mBrightness;
+        colorMatrix.Matrix41 = mBrightness;
+        colorMatrix.Matrix42 = mBrightness;
+        colorMatrix.Matrix43 = 0.0f;
+        colorMatrix.Matrix44 = 1.0f;
+
+        return colorMatrix;
+    }
+
+    /// <summary>
+    /// The colour matrix is applied to the whole bitmap including the text band, and blur runs
+    /// after it.
+    /// </summary>
+    Bitmap GetAdjustedBitmapWithText()
+     {
+        Bitmap bitmap = GetBitmapWithText(mOriginalBitmap);
+        ImageAttributes imAttr = new ImageAttributes();
+        imAttr.SetColorMatrix(GetColorMatrix(),ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
+        Graphics graphics = Graphics.FromImage(bitmap);
+        Rectangle drawRect = new Rectangle(0,0, bitmap.Width, bitmap.Height);
+        graphics.DrawImage(bitmap, drawRect, 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, imAttr);
+        if(mbBlurFaces)
+            bitmap = mFaceDetector.GetBlurredBitmap(bitmap);
+
+        return bitmap;
+    }
+
+    /// <summary>
+    /// Adds a white band below the image, with height equal to each active font size.
+    /// Module1.mPercentText records what fraction of the new height is text, and it is later read
+    /// by TrimRect and ScreenRectToPicRect, so this must run before them.
+    /// </summary>
+    Bitmap GetBitmapWithText(Bitmap bmp)
+    {
+        int localFont;
+        int localXmlFont;
+        if (mDisplayString.Length > 0) localFont = mFontSize;
+        else localFont = 0;
+        if (mXmlDisplayString.Length > 0 && mbAddXml) localXmlFont = mXmlFontSize;
+        else localXmlFont = 0;
+        ImageAttributes imAttr = new ImageAttributes();
+        Bitmap newBmp = new Bitmap(bmp.Width, bmp.Height + localXmlFont + localFont);
+        Graphics graphics = Graphics.FromImage(newBmp);
+        Module1.mPercentText = (float)(localXmlFont + localFont) / (float)newBmp.Height;
+        Color color = new Color();
+        color = Color.White;
+        graphics.Clear(color);
+
+
+        Rectangle drawRect = new Rectangle(0, 0, bmp.Width, bmp.Height);
+        graphics.DrawImage(bmp, drawRect, 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, imAttr);
+        
+        int drawBound = bmp.Height;
+        
+        if (mDisplayString.Length > 0)
+        {
+
+            // The point size is about 0.6 of the band height, computed with integer division.
+            // Example: a 20-pixel band gives 2 + 10 = 12.
+            Font drawFont = new Font("Arial", (float)(localFont / 10 + localFont / 2));
+            SolidBrush drawBrush = new SolidBrush(Color.Black);
+
+            Point point = new Point(0, drawBound);
+            PointF drawPoint = point;
+            
+            graphics.DrawString(mDisplayString, drawFont,
+                    drawBrush, drawPoint);
+
+            drawBound += localFont;
+
+        }
+
+        if (mXmlDisplayString.Length > 0 && mbAddXml)
+        {
+
+            Font drawFont = new Font("Arial", (float)(localXmlFont / 10 + localXmlFont / 2));
+            SolidBrush drawBrush = new SolidBrush(Color.Black);
+
+            Point point = new Point(0, drawBound);
+            PointF drawPoint = point;
+
+            graphics.DrawString(mXmlDisplayString, drawFont,
+                    drawBrush, drawPoint);
+        }
+        return newBmp;
+    }
+
+    /// <summary>
+    /// Fits the bitmap in drawRect using the smaller scale, so it is not distorted, and centres it.
+    /// Example: a 400x200 bitmap in a 200x200 area uses scale 0.5 and becomes 200x100 at y = 50.
+    /// </summary>
+    Rectangle GetDrawRect(Bitmap adjustedBitmap, Rectangle drawRect)
+    {
+        Rectangle picRect = new Rectangle();
+        int adjustedBitmapWidth = adjustedBitmap.Width;
+        int adjustedBitmapHeight = adjustedBitmap.Height;
+        double newWidth = adjustedBitmapWidth;
+        double newHeight = adjustedBitmapHeight;
+        double widthScale = (float)drawRect.Width / newWidth;
+        double heightScale = (float)drawRect.Height / newHeight;
+        float scale;
+        if (heightScale < widthScale)
+        {
+            scale = (float)heightScale;
+        }
+        else
+        {
+            scale = (float)widthScale;
+        }
+        picRect.Width = (int)(newWidth * scale);
+        picRect.Height = (int)(newHeight * scale);
+        int halfWidth = picRect.Width / 2;
+        picRect.X = (drawRect.Width / 2) - halfWidth;
+        int halfHeight = picRect.Height / 2;
+        picRect.Y = (drawRect.Height / 2) - halfHeight;
+        return picRect;
+    }
+
+    /// <summary>
+    /// Clamps the stored zoom origin as a side effect when a zoom level change would push the view
+    /// past the bitmap edge.
+    /// </summary>
+    Rectangle GetZoomRect(Bitmap adjustedBitmap)
+    {
+        Rectangle zoomRect = new Rectangle();
+        zoomRect.X = (int)miZoomX;
+        zoomRect.Y = (int)miZoomY;
+        zoomRect.Width = (int)((float)adjustedBitmap.Width / mZoomLevel);
+        zoomRect.Height = (int)((float)adjustedBitmap.Height / mZoomLevel);
+        if (zoomRect.Width + zoomRect.X > adjustedBitmap.Width)
+        {
+            zoomRect.X = adjustedBitmap.Width - zoomRect.Width;
+            miZoomX = zoomRect.X;
+        }
+        if (zoomRect.Height + zoomRect.Y > adjustedBitmap.Height)
+        {
+            zoomRect.Y = adjustedBitmap.Height - zoomRect.Height;
+            miZoomY = zoomRect.Y;
+        }
+        return zoomRect;
+    }
+
+    /// <summary>
+    /// Clips the selection to the picture and excludes the text band at the bottom, so selections
+    /// cannot reach the caption.
+    /// </summary>
+    Rectangle TrimRect(Rectangle rectToTrim, Rectangle boundsRect)
+    {
+        if (rectToTrim.X < boundsRect.X)
+        {
+            int dx = rectToTrim.Width - boundsRect.X;
+            rectToTrim.Width = rectToTrim.X + dx;
+            rectToTrim.X = boundsRect.X;
+        }
+        if (rectToTrim.Y < boundsRect.Y)
+        {
+            int dy = rectToTrim.Height - boundsRect.Y;
+            rectToTrim.Height = rectToTrim.Y + dy;
+            rectToTrim.Y = boundsRect.Y;
+        }
+        if (rectToTrim.Right > boundsRect.Right)
+        {
+            rectToTrim.Width = boundsRect.Right - rectToTrim.X;
+        }
+        if (rectToTrim.Bottom > boundsRect.Bottom - boundsRect.Height * Module1.mPercentText)
+        {
+            double fdBottom = boundsRect.Bottom - boundsRect.Height * Module1.mPercentText;
+            rectToTrim.Height = (int)((float)fdBottom - rectToTrim.Y);
+        }
+        return rectToTrim;
+    }
+
+    int GetWidthOfZoomRect()
+    {
+        return (int)((float)mOriginalBitmap.Width / mZoomLevel);
+    }
+
+    int GetHeightOfZoomRect()
+    {
+        return (int)((float)mOriginalBitmap.Height / mZoomLevel);
+    }
+
+    /// <summary>
+    /// Maps a screen rectangle to mOriginalBitmap pixels in three steps: trim, undo the display
+    /// scale, then undo the zoom by dividing by the level and adding the zoom origin.
+    /// </summary>
+    Rectangle ScreenRectToPicRect(Rectangle ScreenRect, Rectangle clientRect)
+    {
+        // Return the rectangle using bitmap coordinates to be used with
+        // mOriginalBitmap.
+        Rectangle trimmedRect = TrimRect(ScreenRect, mPicRect);
+        float scaleX;
+        float scaleY;
+        int DeltaX = mPicRect.X - clientRect.X;
+        int DeltaY = mPicRect.Y - clientRect.Y;
+        trimmedRect.X = trimmedRect.X - DeltaX;
+        trimmedRect.Y = trimmedRect.Y - DeltaY;
+        scaleX = (float)mPicRect.Width / (float)mOriginalBitmap.Width;
+        double fd1 = mOriginalBitmap.Height * Module1.mPercentText;
+        // The vertical scale counts the text band so that rows map to image pixels only.
+        scaleY = (float)mPicRect.Height / ((float)mOriginalBitmap.Height + (float)fd1);
+        trimmedRect.X = (int)((float)trimmedRect.X / scaleX);
+        trimmedRect.Y = (int)((float)trimmedRect.Y / scaleY);
+        trimmedRect.Width = (int)((float)trimmedRect.Width / scaleX);
+        trimmedRect.Height = (int)((float)trimmedRect.Height / scaleY);
+        trimmedRect.X = (int)((float)trimmedRect.X / mZoomLevel + miZoomX);
+        trimmedRect.Y = (int)((float)trimmedRect.Y / mZoomLevel + miZoomY);
+        trimmedRect.Width = (int)((float)trimmedRect.Width / mZoomLevel);
+        trimmedRect.Height = (int)((float)trimmedRect.Height / mZoomLevel);
+
+        return trimmedRect;
+    }
+
+    private void InitializeComponent()
+    {
+        this.SuspendLayout();
+        this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+        this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+        this.Name = "VALRADORPictureBox";
+        this.Size = new System.Drawing.Size(436, 408);
+        this.ResumeLayout(false);
+    }
+    #endregion
+}
+}
