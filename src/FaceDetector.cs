@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.IO;
+using OpenCvSharp;
 
 
 /// <summary>
@@ -115,6 +117,58 @@ class FaceDetector
     public bool IsBlurred()
     {
         return mRectList.Count != 0;
+    }
+
+    /// <summary>
+    /// Returns a copy of the bitmap with every blur rectangle blurred and the pixels outside them
+    /// unchanged.
+    /// </summary>
+    public Bitmap GetBlurredBitmap(Bitmap bitmap)
+    {
+        Bitmap newBmp = CreateNonIndexedImage(bitmap);
+        Mat mat = ToMat(newBmp);
+        Graphics graphics = Graphics.FromImage(newBmp);
+        Rectangle bounds = new Rectangle(0, 0, newBmp.Width, newBmp.Height);
+        for (int i = 0; i < mRectList.Count; i++)
+        {
+            // OpenCV refuses a region that reaches past the picture, so each one is clipped to it.
+            Rectangle blurRect = Rectangle.Intersect(mRectList[i], bounds);
+            if (blurRect.Width == 0 || blurRect.Height == 0)
+                continue;
+            Mat region = new Mat(mat, new Rect(blurRect.X, blurRect.Y, blurRect.Width, blurRect.Height));
+            // The kernel grows with the rectangle so that a face of any size becomes unreadable.
+            int kernel = Math.Max(blurRect.Width, blurRect.Height) / 4 * 2 + 1;
+            Cv2.GaussianBlur(region, region, new OpenCvSharp.Size(kernel, kernel), 0);
+            Bitmap blurred = new Bitmap(new MemoryStream(region.ToBytes(".bmp")));
+            graphics.DrawImage(blurred, blurRect);
+        }
+        return newBmp;
+    }
+
+    /// <summary>
+    /// Adds every frontal face found in the bitmap as a blur rectangle and returns the bitmap to
+    /// show. The cascade is read from the program's folder.
+    /// </summary>
+    public Bitmap DetectFaces(Bitmap bitmap)
+    {
+        string cascadePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "haarcascade_frontalface_default.xml");
+        CascadeClassifier classifier = new CascadeClassifier(cascadePath);
+        Mat gray = new Mat();
+        Cv2.CvtColor(ToMat(bitmap), gray, ColorConversionCodes.BGR2GRAY);
+        Rect[] faces = classifier.DetectMultiScale(gray, 1.1, 5);
+        for (int i = 0; i < faces.Length; i++)
+            AddBlurRect(new Rectangle(faces[i].X, faces[i].Y, faces[i].Width, faces[i].Height));
+        return bitmap;
+    }
+
+    /// <summary>
+    /// OpenCV reads the bitmap from its BMP bytes, as three colour channels.
+    /// </summary>
+    private static Mat ToMat(Bitmap bitmap)
+    {
+        MemoryStream stream = new MemoryStream();
+        bitmap.Save(stream, ImageFormat.Bmp);
+        return Cv2.ImDecode(stream.ToArray(), ImreadModes.Color);
     }
 
     private Bitmap CreateNonIndexedImage(Bitmap src)

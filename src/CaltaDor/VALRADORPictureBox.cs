@@ -78,6 +78,28 @@ namespace CaltaDor
             return true;
         }
 
+        /// <summary>
+        /// Loads the file as a new picture with no crop, blur or caption to undo. A file that
+        /// cannot be read leaves no picture loaded.
+        /// </summary>
+        public void ReadBitmap(string filename)
+        {
+            mFaceDetector = new FaceDetector();
+            mbBlurFaces = false;
+            mbIsCropped = false;
+            mDisplayString = "";
+            try
+            {
+                mOriginalBitmap = new Bitmap(filename);
+            }
+            catch (System.Exception)
+            {
+                mOriginalBitmap = null;
+            }
+            // Kept so that UndoCrop and BlurFaces can return to the picture as it was read.
+            mSourceBitmap = mOriginalBitmap;
+        }
+
         public bool isBitmapLoaded()
         {
             return (mOriginalBitmap != null);
@@ -214,8 +236,7 @@ namespace CaltaDor
         public void UndoCrop()
         {
             mFaceDetector.UndoCrop();
-            // Returns to mSourceBitmap, which this code never assigns, so this only works if it is
-            // set somewhere else.
+            // Returns to the picture as ReadBitmap read it.
             mOriginalBitmap = mSourceBitmap;
             mbIsCropped = false;
         }
