@@ -91,8 +91,12 @@ class FaceDetector
 
     public void ClearBlurred()
     {
-        mTotalCropDX = 0;
-        mTotalCropDY = 0;
+        // A crop still in force keeps its offsets, which place later rectangles in the saved list.
+        if (mOrigList == null)
+        {
+            mTotalCropDX = 0;
+            mTotalCropDY = 0;
+        }
         if (mRectList != null)
             mRectList.Clear();
         if (mOrigList != null)
@@ -141,7 +145,11 @@ class FaceDetector
             Cv2.GaussianBlur(region, region, new OpenCvSharp.Size(kernel, kernel), 0);
             Bitmap blurred = new Bitmap(new MemoryStream(region.ToBytes(".bmp")));
             graphics.DrawImage(blurred, blurRect);
+            blurred.Dispose();
+            region.Dispose();
         }
+        graphics.Dispose();
+        mat.Dispose();
         return newBmp;
     }
 
@@ -176,6 +184,7 @@ class FaceDetector
         Bitmap newBmp = new Bitmap(src.Width, src.Height, PixelFormat.Format32bppArgb);
         Graphics thisGraphics = Graphics.FromImage(newBmp);
         thisGraphics.DrawImage(src, 0, 0);
+        thisGraphics.Dispose();
         return newBmp;
     }
 

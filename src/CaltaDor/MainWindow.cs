@@ -605,6 +605,7 @@ namespace CaltaDor
 		dashPen.DashStyle = System.Drawing.Drawing2D.DashStyle.DashDot;
                 Rectangle rect = GetSelectionRect();
 		e.Graphics.DrawRectangle(dashPen, rect.X, rect.Y, rect.Width, rect.Height);
+		dashPen.Dispose();
 	    }
                 break;
             }
@@ -640,11 +641,12 @@ namespace CaltaDor
 
                 mPictureBox.ReadBitmap(openFileDialog.FileName);
 
-                SetWindowState(eWindowState.WS_PICTURE_LOADED);
+                // A file that could not be read leaves the tools as they are at startup.
+                SetWindowState(mPictureBox.isBitmapLoaded() ? eWindowState.WS_PICTURE_LOADED : eWindowState.WS_STARTUP);
 
                 // Set after SetWindowState, which assigned UndoBlur from IsBlurred; a new image
                 // starts with no crop, text or blur to undo.
-                BlurButton.Enabled = true;
+                BlurButton.Enabled = mPictureBox.isBitmapLoaded();
                 Crop.Enabled = false;
                 UndoCrop.Enabled = false;
                 RemoveText.Enabled = false;
@@ -700,6 +702,8 @@ namespace CaltaDor
             {
                 pd.Print();
             }
+            printDialog.Dispose();
+            pd.Dispose();
         }
 
         /// <summary>
@@ -956,6 +960,7 @@ namespace CaltaDor
             // Open up text window taking in text from window
             enterTextDlg.ShowDialog();
             text = enterTextDlg.GetText();
+            enterTextDlg.Dispose();
 
             // If there is text, enable remmove text button
             RemoveText.Enabled = (text.Length > 0);

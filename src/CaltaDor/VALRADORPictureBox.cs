@@ -75,6 +75,7 @@ namespace CaltaDor
         {
             Bitmap bmp = GetAdjustedBitmapWithText();
             bmp.Save(filename, format);
+            bmp.Dispose();
             return true;
         }
 
@@ -96,7 +97,7 @@ namespace CaltaDor
             {
                 mOriginalBitmap = null;
             }
-            // Kept so that UndoCrop and BlurFaces can return to the picture as it was read.
+            // Kept so that UndoCrop can return to the picture as it was read.
             mSourceBitmap = mOriginalBitmap;
         }
 
@@ -126,7 +127,7 @@ namespace CaltaDor
             }
             if (fdHeight < 300.0)
             {
-                dScale = 300.0 / adjustedBitmap.Height;
+                dScale = 300.0 / fdHeight;
                 fdWidth = dScale * fdWidth;
                 fdHeight = dScale * fdHeight;
             }
@@ -145,6 +146,7 @@ namespace CaltaDor
             int nWidth = (int)((e.MarginBounds.Right + e.MarginBounds.Left) / 2 - fdWidth*.5);
             int nHeight = e.MarginBounds.Top;
             e.Graphics.DrawImage(adjustedBitmap, nWidth, nHeight, (int)fdWidth, (int)fdHeight);
+            adjustedBitmap.Dispose();
         }
 
         public bool ChangeBrightness(float NewBrightness)
@@ -175,8 +177,11 @@ namespace CaltaDor
             Rectangle oldZoomedRect = GetZoomRect(mOriginalBitmap);
             mZoomLevel = NewZoomLevel;
             Rectangle newZoomedRect = GetZoomRect(mOriginalBitmap);
-            ChangeZoomPoint((float)((oldZoomedRect.Width - newZoomedRect.Width) * .5),
-                            (float)((oldZoomedRect.Height - newZoomedRect.Height) * .5));
+            // The size change is already in bitmap pixels, so the origin moves by it directly and
+            // ChangeZoomPoint, which scales its arguments, is only asked to clamp.
+            miZoomX += (float)((oldZoomedRect.Width - newZoomedRect.Width) * .5);
+            miZoomY += (float)((oldZoomedRect.Height - newZoomedRect.Height) * .5);
+            ChangeZoomPoint(0.0f, 0.0f);
             return true;
         }
 
@@ -224,10 +229,18 @@ namespace CaltaDor
                 g.DrawImage(bitmap, 0, 0);
                 Bitmap bitmapNew = bOut.Clone(mImgRect, bOut.PixelFormat);
                 Bitmap newSize = new Bitmap(mImgRect.Width, mImgRect.Height);
+                // The picture as read stays for UndoCrop; an earlier crop is no longer needed.
+                if (mOriginalBitmap != mSourceBitmap)
+                    mOriginalBitmap.Dispose();
                 mOriginalBitmap = newSize;
                 Graphics g2 = Graphics.FromImage(newSize);
                 Rectangle rect = new Rectangle(0, 0, mImgRect.Width, mImgRect.Height);
                 g2.DrawImage(bitmapNew, rect);
+                g.Dispose();
+                g2.Dispose();
+                bOut.Dispose();
+                bitmap.Dispose();
+                bitmapNew.Dispose();
                 mbIsCropped = true;
             }
 
@@ -237,6 +250,8 @@ namespace CaltaDor
         {
             mFaceDetector.UndoCrop();
             // Returns to the picture as ReadBitmap read it.
+            if (mOriginalBitmap != mSourceBitmap)
+                mOriginalBitmap.Dispose();
             mOriginalBitmap = mSourceBitmap;
             mbIsCropped = false;
         }
@@ -246,7 +261,7 @@ namespace CaltaDor
             mbBlurFaces = bBlur;
             if (bBlur)
             {
-                mOriginalBitmap = mFaceDetector.DetectFaces(mSourceBitmap);
+                mOriginalBitmap = mFaceDetector.DetectFaces(mOriginalBitmap);
             }
             else
             {
@@ -261,8 +276,8 @@ namespace CaltaDor
             // produced by trimming a selection outside the picture, are ignored.
             if (bitmapBlurRect.Width > 0 && 
                 bitmapBlurRect.Height > 0 &&
-                bitmapBlurRect.Width < winRect.Width &&
-                bitmapBlurRect.Height < winRect.Height)
+                blurRect.Width < winRect.Width &&
+                blurRect.Height < winRect.Height)
             {
                 
                 mFaceDetector.AddBlurRect(bitmapBlurRect);
@@ -355,6 +370,7 @@ namespace CaltaDor
                     mZoomRect.Width,
                     mZoomRect.Height,
                     GraphicsUnit.Pixel);
+                adjustedBitmap.Dispose();
             }
         }
 
@@ -434,8 +450,15 @@ namespace CaltaDor
         Graphics graphics = Graphics.FromImage(bitmap);
         Rectangle drawRect = new Rectangle(0,0, bitmap.Width, bitmap.Height);
         graphics.DrawImage(bitmap, drawRect, 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, imAttr);
+        graphics.Dispose();
+        imAttr.Dispose();
         if(mbBlurFaces)
-            bitmap = mFaceDetector.GetBlurredBitmap(bitmap);
+        {
+            // The blurred copy replaces the bitmap, which nothing else holds.
+            Bitmap blurredBitmap = mFaceDetector.GetBlurredBitmap(bitmap);
+            bitmap.Dispose();
+            bitmap = blurredBitmap;
+        }
 
         return bitmap;
     }
@@ -480,6 +503,8 @@ namespace CaltaDor
             
             graphics.DrawString(mDisplayString, drawFont,
                     drawBrush, drawPoint);
+            drawFont.Dispose();
+            drawBrush.Dispose();
 
             drawBound += localFont;
 
@@ -496,7 +521,11 @@ namespace CaltaDor
 
             graphics.DrawString(mXmlDisplayString, drawFont,
                     drawBrush, drawPoint);
+            drawFont.Dispose();
+            drawBrush.Dispose();
         }
+        graphics.Dispose();
+        imAttr.Dispose();
         return newBmp;
     }
 
@@ -611,7 +640,7 @@ namespace CaltaDor
         trimmedRect.X = trimmedRect.X - DeltaX;
         trimmedRect.Y = trimmedRect.Y - DeltaY;
         scaleX = (float)mPicRect.Width / (float)mOriginalBitmap.Width;
-        double fd1 = mOriginalBitmap.Height * Module1.mPercentText;
+        double fd1 = mOriginalBitmap.Height * Module1.mPercentText / (1.0 - Module1.mPercentText);
         // The vertical scale counts the text band so that rows map to image pixels only.
         scaleY = (float)mPicRect.Height / ((float)mOriginalBitmap.Height + (float)fd1);
         trimmedRect.X = (int)((float)trimmedRect.X / scaleX);

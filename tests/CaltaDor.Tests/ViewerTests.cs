@@ -39,13 +39,18 @@ public class ViewerTests
     public void ZoomAndPan_ShowTheDraggedPartAndStopAtThePictureEdges()
     {
         MainWindow window = Window(400, 300);
-        Slider(window, "ZoomDropDown", 0, 400);
-        Tool(window, "CursorButton").PerformClick();
+        Rectangle view = PicRect(window, 400, 300);
+        Slider(window, "ZoomDropDown", 0, 200);
         Paint(window);
+        Slider(window, "ZoomDropDown", 0, 400);
+        Bitmap screen = Paint(window);
+        // Each zoom step keeps the middle of the picture in the middle of the view.
+        Assert.Equal(Color.Red.ToArgb(), screen.GetPixel(view.Left + view.Width * 2 / 5, view.Top + view.Height * 2 / 5).ToArgb());
+        Assert.Equal(Color.Yellow.ToArgb(), screen.GetPixel(view.Left + view.Width * 3 / 5, view.Top + view.Height * 3 / 5).ToArgb());
+        Tool(window, "CursorButton").PerformClick();
 
         Drag(window, new Point(300, 300), new Point(-5000, -5000));
-        Rectangle view = PicRect(window, 400, 300);
-        Bitmap screen = Paint(window);
+        screen = Paint(window);
         // Zoomed 4 times and dragged past the corner, the view is the bottom right quadrant only.
         Assert.Equal(Color.Yellow.ToArgb(), screen.GetPixel(view.Left + 10, view.Top + 10).ToArgb());
         Assert.Equal(Color.Yellow.ToArgb(), screen.GetPixel(view.Right - 10, view.Bottom - 10).ToArgb());
@@ -134,6 +139,16 @@ public class ViewerTests
 
         Tool(window, "UndoBlur").PerformClick();
         Assert.Equal(before.GetPixel(41, 41), Save(box, ImageFormat.Png).GetPixel(41, 41));
+
+        // A large picture shown scaled down takes a selection that is larger than the window in
+        // picture pixels.
+        window = Window(1200, 900);
+        view = PicRect(window, 1200, 900);
+        Tool(window, "Lasso").PerformClick();
+        Tool(window, "BlurButton").PerformClick();
+        Paint(window);
+        Drag(window, new Point(view.X, view.Y), new Point(view.X + view.Width * 3 / 4, view.Y + view.Height * 3 / 4));
+        Assert.True(Tool(window, "UndoBlur").Enabled);
     }
 
     [Fact]
@@ -157,6 +172,17 @@ public class ViewerTests
         Bitmap undone = Save(box, ImageFormat.Png);
         Assert.NotEqual(original.GetPixel(31, 31), undone.GetPixel(31, 31));
         Assert.Equal(original.GetPixel(81, 71), undone.GetPixel(81, 71));
+
+        // A rectangle added after Clear while still cropped also returns to its uncropped place.
+        box.Crop(new Rectangle(10, 10, 100, 80), client);
+        box.BlurFaces(false);
+        Rectangle croppedClient = new Rectangle(0, 0, 100, 80);
+        box.DrawImage(croppedClient, new PaintEventArgs(Graphics.FromImage(new Bitmap(100, 80)), croppedClient));
+        box.AddBlurRect(new Rectangle(20, 20, 40, 40), croppedClient);
+        box.UndoCrop();
+        undone = Save(box, ImageFormat.Png);
+        Assert.Equal(original.GetPixel(22, 22), undone.GetPixel(22, 22));
+        Assert.NotEqual(original.GetPixel(51, 51), undone.GetPixel(51, 51));
     }
 
     [Fact]
@@ -176,6 +202,16 @@ public class ViewerTests
         // The face lies about (177, 66) to (272, 161); the rest of the picture stays sharp.
         Assert.True(Difference(before, after, new Rectangle(185, 75, 80, 80)) > 10);
         Assert.Equal(0, Difference(before, after, new Rectangle(0, 300, 512, 212)));
+
+        // Found in a cropped picture, the face is blurred there and still once the crop is undone.
+        box.BlurFaces(false);
+        Rectangle client = new Rectangle(0, 0, 512, 512);
+        box.DrawImage(client, new PaintEventArgs(Graphics.FromImage(new Bitmap(512, 512)), client));
+        box.Crop(new Rectangle(100, 0, 300, 300), client);
+        box.BlurFaces(true);
+        Assert.Equal(new Size(300, 300), Save(box, ImageFormat.Png).Size);
+        box.UndoCrop();
+        Assert.True(Difference(before, Save(box, ImageFormat.Png), new Rectangle(185, 75, 80, 80)) > 10);
     }
 
     [Fact]
