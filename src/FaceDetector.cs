@@ -195,18 +195,18 @@ class FaceDetector
     private void InternalAddBlurRect(Rectangle blur)
     {
         List<Rectangle> newList = new List<Rectangle>();
-        bool bHasRect = true;
+        bool bAddRect = true;
         for (int i = 0; i < mRectList.Count; i++)
         {
             if (mRectList[i].Contains(blur))
             {
                 newList.Add(mRectList[i]);
-                bHasRect = false;
+                bAddRect = false;
             }
             else if (!blur.Contains(mRectList[i]))
                 newList.Add(mRectList[i]);
         }
-        if(bHasRect)
+        if(bAddRect)
             newList.Add(blur);
         mRectList = newList;
     }

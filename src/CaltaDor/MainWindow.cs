@@ -482,7 +482,7 @@ namespace CaltaDor
             this.BlurButton.Name = "BlurButton";
             this.BlurButton.Size = new System.Drawing.Size(48, 22);
             this.BlurButton.Text = "Blur";
-            this.BlurButton.Click += new System.EventHandler(this.toolStripButton1_Click);
+            this.BlurButton.Click += new System.EventHandler(this.BlurButton_Click);
             // 
             // UndoBlur
             // 
@@ -1056,7 +1056,7 @@ namespace CaltaDor
             }
         }
 
-    private void toolStripButton1_Click(object sender, EventArgs e)
+    private void BlurButton_Click(object sender, EventArgs e)
     {
        // UndoBlur is refreshed because the blur state may have changed since SetPictureLoaded last
        // set it.

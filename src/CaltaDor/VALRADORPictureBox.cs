@@ -143,9 +143,9 @@ namespace CaltaDor
                 fdWidth = dScale * fdWidth;
                 fdHeight = dScale * fdHeight;
             }
-            int nWidth = (int)((e.MarginBounds.Right + e.MarginBounds.Left) / 2 - fdWidth*.5);
-            int nHeight = e.MarginBounds.Top;
-            e.Graphics.DrawImage(adjustedBitmap, nWidth, nHeight, (int)fdWidth, (int)fdHeight);
+            int nLeft = (int)((e.MarginBounds.Right + e.MarginBounds.Left) / 2 - fdWidth*.5);
+            int nTop = e.MarginBounds.Top;
+            e.Graphics.DrawImage(adjustedBitmap, nLeft, nTop, (int)fdWidth, (int)fdHeight);
             adjustedBitmap.Dispose();
         }
 
@@ -215,26 +215,26 @@ namespace CaltaDor
         /// </summary>
         public void Crop(Rectangle cropRect, Rectangle clientRect)
         {
-            Rectangle mImgRect = ScreenRectToPicRect(cropRect, clientRect);
-            if (mImgRect.Width > 0 && mImgRect.Height > 0)
+            Rectangle imgRect = ScreenRectToPicRect(cropRect, clientRect);
+            if (imgRect.Width > 0 && imgRect.Height > 0)
             {
                 // Blur rectangles are adjusted before the bitmap is replaced, so both use the same
                 // coordinate frame.
-                mFaceDetector.AdjustForCrop(mPicRect, mImgRect);
+                mFaceDetector.AdjustForCrop(mPicRect, imgRect);
                 Bitmap bOut = new Bitmap(mOriginalBitmap.Width, mOriginalBitmap.Height);
                 Graphics g = Graphics.FromImage(bOut);
                 // The source is drawn with caption lines, but bOut keeps the original height, so
                 // text rows that fall below it are cut off.
                 Bitmap bitmap = GetBitmapWithText(mOriginalBitmap);
                 g.DrawImage(bitmap, 0, 0);
-                Bitmap bitmapNew = bOut.Clone(mImgRect, bOut.PixelFormat);
-                Bitmap newSize = new Bitmap(mImgRect.Width, mImgRect.Height);
+                Bitmap bitmapNew = bOut.Clone(imgRect, bOut.PixelFormat);
+                Bitmap newSize = new Bitmap(imgRect.Width, imgRect.Height);
                 // The picture as read stays for UndoCrop; an earlier crop is no longer needed.
                 if (mOriginalBitmap != mSourceBitmap)
                     mOriginalBitmap.Dispose();
                 mOriginalBitmap = newSize;
                 Graphics g2 = Graphics.FromImage(newSize);
-                Rectangle rect = new Rectangle(0, 0, mImgRect.Width, mImgRect.Height);
+                Rectangle rect = new Rectangle(0, 0, imgRect.Width, imgRect.Height);
                 g2.DrawImage(bitmapNew, rect);
                 g.Dispose();
                 g2.Dispose();
@@ -315,9 +315,9 @@ namespace CaltaDor
             mbAddXml = false;
         }
 
-        public void AddText(string @string)
+        public void AddText(string text)
         {
-            mDisplayString = @string;
+            mDisplayString = text;
         }
 
         public void RemoveText()
@@ -640,9 +640,9 @@ namespace CaltaDor
         trimmedRect.X = trimmedRect.X - DeltaX;
         trimmedRect.Y = trimmedRect.Y - DeltaY;
         scaleX = (float)mPicRect.Width / (float)mOriginalBitmap.Width;
-        double fd1 = mOriginalBitmap.Height * Module1.mPercentText / (1.0 - Module1.mPercentText);
+        double fdTextBandHeight = mOriginalBitmap.Height * Module1.mPercentText / (1.0 - Module1.mPercentText);
         // The vertical scale counts the text band so that rows map to image pixels only.
-        scaleY = (float)mPicRect.Height / ((float)mOriginalBitmap.Height + (float)fd1);
+        scaleY = (float)mPicRect.Height / ((float)mOriginalBitmap.Height + (float)fdTextBandHeight);
         trimmedRect.X = (int)((float)trimmedRect.X / scaleX);
         trimmedRect.Y = (int)((float)trimmedRect.Y / scaleY);
         trimmedRect.Width = (int)((float)trimmedRect.Width / scaleX);
