@@ -81,10 +81,9 @@ class FaceDetector
     {
         mTotalCropDX = 0;
         mTotalCropDY = 0;
-        List<Rectangle> toList = mOrigList;
-        if (toList != null)
+        if (mOrigList != null)
         {
-            mRectList = toList;
+            mRectList = mOrigList;
             mOrigList = null;
         }
     }

@@ -274,11 +274,10 @@ namespace CaltaDor
         {
             try
             {
-		IContainer icomponents = this.components;
                 // components is only disposed on the disposing path; the finally block makes the
                 // base dispose run even if this throws.
-                if (disposing == true && icomponents != null)
-                    icomponents.Dispose();
+                if (disposing == true && components != null)
+                    components.Dispose();
             }
             finally
             {
@@ -757,7 +756,6 @@ namespace CaltaDor
 
         private void MainWindow_MouseDown(object sender, MouseEventArgs e)
         {
-            Point downPos;
             Rectangle rect;
 	
             switch (meCurrWindowState)
@@ -767,8 +765,7 @@ namespace CaltaDor
             case eWindowState.WS_LASSO_ENABLE:
             case eWindowState.WS_LASSO_COMPLETE:
                 SetWindowState(eWindowState.WS_LASSO_PROGRESS);
-                downPos = new Point(e.X, e.Y);
-                mouseDownPos = downPos;
+                mouseDownPos = new Point(e.X, e.Y);
 		mouseMovePos = mouseDownPos;
                 rect = this.ClientRectangle;
                 Invalidate(rect);
@@ -778,14 +775,12 @@ namespace CaltaDor
             // to that state.
             case eWindowState.WS_PICTURE_LOADED:
                 SetWindowState(eWindowState.WS_CURSOR_CLICKED);
-                Point downPos1 = new Point(e.X, e.Y);
-                draggingLastPos = downPos1;
+                draggingLastPos = new Point(e.X, e.Y);
                 break;
 	    
             case eWindowState.WS_BLUR_ENABLED:
                 SetWindowState(eWindowState.WS_BLUR_IN_PROGRESS);
-                downPos = new Point(e.X, e.Y);
-                mouseDownPos = downPos;
+                mouseDownPos = new Point(e.X, e.Y);
 		mouseMovePos = mouseDownPos;
                 rect = this.ClientRectangle;
                 Invalidate(rect);
@@ -796,14 +791,12 @@ namespace CaltaDor
         private void MainWindow_MouseMove(object sender, MouseEventArgs e)
         {
             Rectangle rect;
-            Point movePos;
 	    int xChange, yChange;
 	    
             switch (meCurrWindowState)
             {
             case eWindowState.WS_LASSO_PROGRESS:
-                movePos = new Point(e.X, e.Y);
-                mouseMovePos = movePos;
+                mouseMovePos = new Point(e.X, e.Y);
                 rect = this.ClientRectangle;
                 Invalidate(rect);
                 break;
@@ -814,10 +807,9 @@ namespace CaltaDor
 		xChange = draggingLastPos.X - e.X;
 		yChange = draggingLastPos.Y - e.Y;
                 
-		Point draggingCurrentPos = new Point(e.X, e.Y);
                 // Updated every event so each call passes only the movement since the previous
                 // event, not since the press.
-                draggingLastPos = draggingCurrentPos;
+                draggingLastPos = new Point(e.X, e.Y);
 
 		mPictureBox.ChangeZoomPoint(xChange, yChange);
 		
@@ -826,8 +818,7 @@ namespace CaltaDor
                 break;
 
             case eWindowState.WS_BLUR_IN_PROGRESS:
-                movePos = new Point(e.X, e.Y);
-                mouseMovePos = movePos;
+                mouseMovePos = new Point(e.X, e.Y);
                 
                 rect = this.ClientRectangle;
                 Invalidate(rect);
@@ -838,13 +829,11 @@ namespace CaltaDor
         private void MainWindow_MouseUp(object sender, MouseEventArgs e)
         {
             Rectangle rect;
-            Point upPos;
 
             switch (meCurrWindowState)
             {
             case eWindowState.WS_LASSO_PROGRESS:
-                upPos = new Point(e.X, e.Y);
-                mouseMovePos = upPos;
+                mouseMovePos = new Point(e.X, e.Y);
                 // A click without a drag gives an empty selection, so Crop stays disabled.
                 if (mouseMovePos == mouseDownPos)
                 {
@@ -861,8 +850,7 @@ namespace CaltaDor
                 break;
 
             case eWindowState.WS_BLUR_IN_PROGRESS:
-                upPos = new Point(e.X, e.Y);
-                mouseMovePos = upPos;
+                mouseMovePos = new Point(e.X, e.Y);
                 // The blur state is restored first so the next press starts a new rectangle. A
                 // click without a drag adds no blur.
                 SetWindowState(eWindowState.WS_BLUR_ENABLED);
@@ -948,14 +936,11 @@ namespace CaltaDor
             string text;
 
             EnterTextDlg enterTextDlg;
-            VALRADORPictureBox pictureBoxPtr;
 
             // Gather any text that already exists in the image
-            pictureBoxPtr = mPictureBox;
             // The dialog is prefilled with the current caption so it can be edited rather than
             // retyped.
-            string txt = pictureBoxPtr.GetText();
-            enterTextDlg = new EnterTextDlg(txt, pictureBoxPtr, this);
+            enterTextDlg = new EnterTextDlg(mPictureBox.GetText(), mPictureBox, this);
 
             // Open up text window taking in text from window
             enterTextDlg.ShowDialog();

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 
 using System.Drawing.Printing;
-using CaltaDor;
 
 namespace CaltaDor
 {
@@ -358,10 +357,8 @@ namespace CaltaDor
             if (mOriginalBitmap != null)
             {
                 Bitmap adjustedBitmap = GetAdjustedBitmapWithText();
-                Rectangle picRect = GetDrawRect(adjustedBitmap, drawRect);
-                mPicRect = picRect;
-                Rectangle zoomedRect = GetZoomRect(adjustedBitmap);
-                mZoomRect = zoomedRect;
+                mPicRect = GetDrawRect(adjustedBitmap, drawRect);
+                mZoomRect = GetZoomRect(adjustedBitmap);
                 e.Graphics.DrawImage(
                     adjustedBitmap,
                     mPicRect,
@@ -480,9 +477,7 @@ namespace CaltaDor
         Bitmap newBmp = new Bitmap(bmp.Width, bmp.Height + localXmlFont + localFont);
         Graphics graphics = Graphics.FromImage(newBmp);
         Module1.mPercentText = (float)(localXmlFont + localFont) / (float)newBmp.Height;
-        Color color = new Color();
-        color = Color.White;
-        graphics.Clear(color);
+        graphics.Clear(Color.White);
 
 
         Rectangle drawRect = new Rectangle(0, 0, bmp.Width, bmp.Height);
@@ -498,8 +493,7 @@ namespace CaltaDor
             Font drawFont = new Font("Arial", (float)(localFont / 10 + localFont / 2));
             SolidBrush drawBrush = new SolidBrush(Color.Black);
 
-            Point point = new Point(0, drawBound);
-            PointF drawPoint = point;
+            PointF drawPoint = new PointF(0, drawBound);
             
             graphics.DrawString(mDisplayString, drawFont,
                     drawBrush, drawPoint);
@@ -516,8 +510,7 @@ namespace CaltaDor
             Font drawFont = new Font("Arial", (float)(localXmlFont / 10 + localXmlFont / 2));
             SolidBrush drawBrush = new SolidBrush(Color.Black);
 
-            Point point = new Point(0, drawBound);
-            PointF drawPoint = point;
+            PointF drawPoint = new PointF(0, drawBound);
 
             graphics.DrawString(mXmlDisplayString, drawFont,
                     drawBrush, drawPoint);
@@ -536,10 +529,8 @@ namespace CaltaDor
     Rectangle GetDrawRect(Bitmap adjustedBitmap, Rectangle drawRect)
     {
         Rectangle picRect = new Rectangle();
-        int adjustedBitmapWidth = adjustedBitmap.Width;
-        int adjustedBitmapHeight = adjustedBitmap.Height;
-        double newWidth = adjustedBitmapWidth;
-        double newHeight = adjustedBitmapHeight;
+        double newWidth = adjustedBitmap.Width;
+        double newHeight = adjustedBitmap.Height;
         double widthScale = (float)drawRect.Width / newWidth;
         double heightScale = (float)drawRect.Height / newHeight;
         float scale;
@@ -553,10 +544,8 @@ namespace CaltaDor
         }
         picRect.Width = (int)(newWidth * scale);
         picRect.Height = (int)(newHeight * scale);
-        int halfWidth = picRect.Width / 2;
-        picRect.X = (drawRect.Width / 2) - halfWidth;
-        int halfHeight = picRect.Height / 2;
-        picRect.Y = (drawRect.Height / 2) - halfHeight;
+        picRect.X = (drawRect.Width / 2) - picRect.Width / 2;
+        picRect.Y = (drawRect.Height / 2) - picRect.Height / 2;
         return picRect;
     }
 
