@@ -729,7 +729,7 @@ namespace CaltaDor
         {
             // 100–400 maps to 1.0–4.0, e.g. 150 gives 1.5. A completed selection was drawn at the
             // old zoom, so it is dropped.
-            mPictureBox.ChangeZoom((float)(mZoomBar.Value / (double)100));
+            mPictureBox.ChangeZoom((float)(mZoomBar.Value / 100.0));
             if (meCurrWindowState == eWindowState.WS_LASSO_COMPLETE)
                 SetWindowState(eWindowState.WS_LASSO_ENABLE);
 

@@ -190,8 +190,8 @@ namespace CaltaDor
         /// </summary>
         public bool ChangeZoomPoint(float NewZoomX, float NewZoomY)
         {
-            miZoomX += (float)mZoomRect.Width / (float)mOriginalBitmap.Width * NewZoomX;
-            miZoomY += (float)mZoomRect.Height / (float)mOriginalBitmap.Height * NewZoomY;
+            miZoomX += (float)mZoomRect.Width / mOriginalBitmap.Width * NewZoomX;
+            miZoomY += (float)mZoomRect.Height / mOriginalBitmap.Height * NewZoomY;
             if (miZoomX < 0.0f)
             {
                 miZoomX = 0.0f;
@@ -200,9 +200,9 @@ namespace CaltaDor
             {
                 miZoomY = 0.0f;
             }
-            if ((float)GetWidthOfZoomRect() + miZoomX > mOriginalBitmap.Width)
+            if (GetWidthOfZoomRect() + miZoomX > mOriginalBitmap.Width)
                 miZoomX = mOriginalBitmap.Width - GetWidthOfZoomRect();
-            if ((float)GetHeightOfZoomRect() + miZoomY > mOriginalBitmap.Height)
+            if (GetHeightOfZoomRect() + miZoomY > mOriginalBitmap.Height)
                 miZoomY = mOriginalBitmap.Height - GetHeightOfZoomRect();
 
             return true;
@@ -476,7 +476,7 @@ namespace CaltaDor
         ImageAttributes imAttr = new ImageAttributes();
         Bitmap newBmp = new Bitmap(bmp.Width, bmp.Height + localXmlFont + localFont);
         Graphics graphics = Graphics.FromImage(newBmp);
-        Module1.mPercentText = (float)(localXmlFont + localFont) / (float)newBmp.Height;
+        Module1.mPercentText = (float)(localXmlFont + localFont) / newBmp.Height;
         graphics.Clear(Color.White);
 
 
@@ -490,7 +490,7 @@ namespace CaltaDor
 
             // The point size is about 0.6 of the band height, computed with integer division.
             // Example: a 20-pixel band gives 2 + 10 = 12.
-            Font drawFont = new Font("Arial", (float)(localFont / 10 + localFont / 2));
+            Font drawFont = new Font("Arial", localFont / 10 + localFont / 2);
             SolidBrush drawBrush = new SolidBrush(Color.Black);
 
             PointF drawPoint = new PointF(0, drawBound);
@@ -507,7 +507,7 @@ namespace CaltaDor
         if (mXmlDisplayString.Length > 0 && mbAddXml)
         {
 
-            Font drawFont = new Font("Arial", (float)(localXmlFont / 10 + localXmlFont / 2));
+            Font drawFont = new Font("Arial", localXmlFont / 10 + localXmlFont / 2);
             SolidBrush drawBrush = new SolidBrush(Color.Black);
 
             PointF drawPoint = new PointF(0, drawBound);
@@ -531,8 +531,8 @@ namespace CaltaDor
         Rectangle picRect = new Rectangle();
         double newWidth = adjustedBitmap.Width;
         double newHeight = adjustedBitmap.Height;
-        double widthScale = (float)drawRect.Width / newWidth;
-        double heightScale = (float)drawRect.Height / newHeight;
+        double widthScale = drawRect.Width / newWidth;
+        double heightScale = drawRect.Height / newHeight;
         float scale;
         if (heightScale < widthScale)
         {
@@ -558,8 +558,8 @@ namespace CaltaDor
         Rectangle zoomRect = new Rectangle();
         zoomRect.X = (int)miZoomX;
         zoomRect.Y = (int)miZoomY;
-        zoomRect.Width = (int)((float)adjustedBitmap.Width / mZoomLevel);
-        zoomRect.Height = (int)((float)adjustedBitmap.Height / mZoomLevel);
+        zoomRect.Width = (int)(adjustedBitmap.Width / mZoomLevel);
+        zoomRect.Height = (int)(adjustedBitmap.Height / mZoomLevel);
         if (zoomRect.Width + zoomRect.X > adjustedBitmap.Width)
         {
             zoomRect.X = adjustedBitmap.Width - zoomRect.Width;
@@ -605,12 +605,12 @@ namespace CaltaDor
 
     int GetWidthOfZoomRect()
     {
-        return (int)((float)mOriginalBitmap.Width / mZoomLevel);
+        return (int)(mOriginalBitmap.Width / mZoomLevel);
     }
 
     int GetHeightOfZoomRect()
     {
-        return (int)((float)mOriginalBitmap.Height / mZoomLevel);
+        return (int)(mOriginalBitmap.Height / mZoomLevel);
     }
 
     /// <summary>
@@ -628,18 +628,18 @@ namespace CaltaDor
         int DeltaY = mPicRect.Y - clientRect.Y;
         trimmedRect.X = trimmedRect.X - DeltaX;
         trimmedRect.Y = trimmedRect.Y - DeltaY;
-        scaleX = (float)mPicRect.Width / (float)mOriginalBitmap.Width;
+        scaleX = (float)mPicRect.Width / mOriginalBitmap.Width;
         double fdTextBandHeight = mOriginalBitmap.Height * Module1.mPercentText / (1.0 - Module1.mPercentText);
         // The vertical scale counts the text band so that rows map to image pixels only.
-        scaleY = (float)mPicRect.Height / ((float)mOriginalBitmap.Height + (float)fdTextBandHeight);
-        trimmedRect.X = (int)((float)trimmedRect.X / scaleX);
-        trimmedRect.Y = (int)((float)trimmedRect.Y / scaleY);
-        trimmedRect.Width = (int)((float)trimmedRect.Width / scaleX);
-        trimmedRect.Height = (int)((float)trimmedRect.Height / scaleY);
-        trimmedRect.X = (int)((float)trimmedRect.X / mZoomLevel + miZoomX);
-        trimmedRect.Y = (int)((float)trimmedRect.Y / mZoomLevel + miZoomY);
-        trimmedRect.Width = (int)((float)trimmedRect.Width / mZoomLevel);
-        trimmedRect.Height = (int)((float)trimmedRect.Height / mZoomLevel);
+        scaleY = (float)mPicRect.Height / (mOriginalBitmap.Height + (float)fdTextBandHeight);
+        trimmedRect.X = (int)(trimmedRect.X / scaleX);
+        trimmedRect.Y = (int)(trimmedRect.Y / scaleY);
+        trimmedRect.Width = (int)(trimmedRect.Width / scaleX);
+        trimmedRect.Height = (int)(trimmedRect.Height / scaleY);
+        trimmedRect.X = (int)(trimmedRect.X / mZoomLevel + miZoomX);
+        trimmedRect.Y = (int)(trimmedRect.Y / mZoomLevel + miZoomY);
+        trimmedRect.Width = (int)(trimmedRect.Width / mZoomLevel);
+        trimmedRect.Height = (int)(trimmedRect.Height / mZoomLevel);
 
         return trimmedRect;
     }
