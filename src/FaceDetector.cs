@@ -160,9 +160,13 @@ class FaceDetector
     {
         string cascadePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "haarcascade_frontalface_default.xml");
         CascadeClassifier classifier = new CascadeClassifier(cascadePath);
+        Mat colour = ToMat(bitmap);
         Mat gray = new Mat();
-        Cv2.CvtColor(ToMat(bitmap), gray, ColorConversionCodes.BGR2GRAY);
+        Cv2.CvtColor(colour, gray, ColorConversionCodes.BGR2GRAY);
         Rect[] faces = classifier.DetectMultiScale(gray, 1.1, 5);
+        colour.Dispose();
+        gray.Dispose();
+        classifier.Dispose();
         for (int i = 0; i < faces.Length; i++)
             AddBlurRect(new Rectangle(faces[i].X, faces[i].Y, faces[i].Width, faces[i].Height));
         return bitmap;
